@@ -14,7 +14,7 @@ namespace Rallavik.Text
 
         // An acronym ends where a capitalized word starts ("XMLReader" gives XML and Reader);
         // underscores and other signs separate parts, and a run of digits is a part of its own.
-        private static readonly Regex identifierPart = new Regex(@"\p{Lu}+(?=\p{Lu}\p{Ll})|\p{Lu}?\p{Ll}+|\p{Lu}+|\p{Lo}+|\p{Nd}+");
+        private static readonly Regex identifierPart = new Regex(@"\p{Lu}+(?=\p{Lu}\p{Ll})|\p{Lu}?\p{Ll}+|\p{Lu}+|\p{Nd}+");
 
         /// <summary>
         /// The runs of letters and digits of the text, lowercased; null gives no terms.
