@@ -118,6 +118,10 @@ namespace Rallavik.Preprocessor.Tests
             XElement sub = project.Elements("File").Single(f => (string)f.Attribute("Name") == "Sub/B.cs");
             Assert.Equal(new[] { "hello", "world" }, sub.Element("StringLiterals").Elements("Term").Select(t => t.Value));
 
+            // A file that the extractor was not given is still read.
+            var extractor = new Rallavik.Code.CSharp.IdentifierExtractor(new[] { PathOf("src/Sub/B.cs") });
+            Assert.Equal(new[] { "WordCounter" }, extractor.ExtractIdentifiersFrom(PathOf("src/WordCounter.cs")).ClassNames);
+
             Directory.CreateDirectory(PathOf("empty"));
             Assert.Equal(1, Run("-p", "Demo", "-s", PathOf("empty")));
             Assert.Contains("No .cs file found", output);

@@ -132,7 +132,12 @@ namespace Rallavik.Code.CSharp
                 this.compilation = CSharpCompilation.Create("TemporaryAssembly", new[] { syntaxTree }, new[] { Mscorlib });
             }
 
-            SemanticModel model = this.compilation.GetSemanticModel(syntaxTree);
+            // A tree that is not in the compilation is added to a copy of it, since the semantic
+            // model can only be had for a tree inside its compilation.
+            CSharpCompilation treeCompilation = this.compilation.ContainsSyntaxTree(syntaxTree) ?
+                this.compilation :
+                this.compilation.AddSyntaxTrees(syntaxTree);
+            SemanticModel model = treeCompilation.GetSemanticModel(syntaxTree);
 
             IdentifierWalker walker = new IdentifierWalker
             {

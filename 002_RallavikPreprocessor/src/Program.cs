@@ -61,8 +61,7 @@ namespace Rallavik.Preprocessor
             {
                 // Extract issues from the GitHub data file
                 IEnumerable<Issue> issues = ExtractIssuesFrom(options.IssueInputFile);
-                // The reader can return null for a non-array file, in which case Count() throws
-                // here instead of reaching this check.
+                // A null from the reader has already been turned into no issues.
                 if (issues.Count() == 0)
                 {
                     Logger.LogCritical("No valid issues found in {0}.", options.IssueInputFile);
@@ -145,7 +144,7 @@ namespace Rallavik.Preprocessor
             Logger.LogInfo("Issue file: {0}.", issueInputFile);
             Logger.LogStart("Reading issues from file...");
             var reader = new IssueReader();
-            IEnumerable<Issue> issues = reader.ReadFrom(issueInputFile);            
+            IEnumerable<Issue> issues = reader.ReadFrom(issueInputFile) ?? Enumerable.Empty<Issue>();
             Logger.LogStop("Done reading issues.");
             Logger.LogInfo("{0} issues found.", issues.Count());
             return issues;
