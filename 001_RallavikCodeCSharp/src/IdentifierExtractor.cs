@@ -262,24 +262,23 @@ namespace Rallavik.Code.CSharp
                             ITypeSymbol type = this.SemanticModel.GetTypeInfo(node).Type;
                             // When a type symbol resolves but its type info is null, the reference
                             // is counted as a class. Any other type kind clears the class flag.
-                            isClassDeclaration = type == null || (type != null ? type.TypeKind == TypeKind.Class : false);
-                            isEnumDeclaration = type != null ? type.TypeKind == TypeKind.Enum : false;
-                            isInterfaceDeclaration = type != null ? type.TypeKind == TypeKind.Interface : false;
-                            isStructDeclaration = type != null ? type.TypeKind == TypeKind.Struct : false;
+                            isClassDeclaration = type == null || type.TypeKind == TypeKind.Class;
+                            isEnumDeclaration = type != null && type.TypeKind == TypeKind.Enum;
+                            isInterfaceDeclaration = type != null && type.TypeKind == TypeKind.Interface;
+                            isStructDeclaration = type != null && type.TypeKind == TypeKind.Struct;
                         }
                         else
                         {
-                            isFieldDeclaration = symbol != null ? symbol.Kind == SymbolKind.Field : false;
-                            isMethodDeclaration = symbol != null ? symbol.Kind == SymbolKind.Method : false;
-                            isNamespaceDeclaration = symbol != null ? symbol.Kind == SymbolKind.Namespace : false;
-                            // Without the explicit grouping, && binds tighter than ||, so this
-                            // reads as (parameter) or (type parameter). A null symbol leaves every
-                            // flag false, and the name then goes only to Results.
-                            isParameterDeclaration = symbol != null && symbol.Kind == SymbolKind.Parameter || (symbol != null ? symbol.Kind == SymbolKind.TypeParameter : false);
-                            isPropertyDeclaration = symbol != null ? symbol.Kind == SymbolKind.Property : false;
+                            isFieldDeclaration = symbol != null && symbol.Kind == SymbolKind.Field;
+                            isMethodDeclaration = symbol != null && symbol.Kind == SymbolKind.Method;
+                            isNamespaceDeclaration = symbol != null && symbol.Kind == SymbolKind.Namespace;
+                            // A null symbol leaves every flag false, and the name then goes
+                            // only to Results.
+                            isParameterDeclaration = symbol != null && (symbol.Kind == SymbolKind.Parameter || symbol.Kind == SymbolKind.TypeParameter);
+                            isPropertyDeclaration = symbol != null && symbol.Kind == SymbolKind.Property;
                             // Range variables from query expressions are counted as variables
                             // alongside locals.
-                            isVariableDeclaration = symbol != null && symbol.Kind == SymbolKind.Local || (symbol != null ? symbol.Kind == SymbolKind.RangeVariable : false);
+                            isVariableDeclaration = symbol != null && (symbol.Kind == SymbolKind.Local || symbol.Kind == SymbolKind.RangeVariable);
                         }
                     }
                 }
