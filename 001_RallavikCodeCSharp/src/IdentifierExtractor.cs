@@ -173,17 +173,17 @@ namespace Rallavik.Code.CSharp
         {
             // The set removes duplicate trivia, because structured documentation comments can
             // surface the same trivia more than once during the descendant walk.
-            HashSet<SyntaxTrivia> leadingTrivia = new HashSet<SyntaxTrivia>();
+            HashSet<SyntaxTrivia> commentTrivia = new HashSet<SyntaxTrivia>();
 
             foreach (SyntaxTrivia trivia in rootNode.DescendantTrivia().Where(t => t.IsKind(SyntaxKind.SingleLineCommentTrivia) || t.IsKind(SyntaxKind.MultiLineCommentTrivia) || t.IsKind(SyntaxKind.MultiLineDocumentationCommentTrivia) || t.IsKind(SyntaxKind.SingleLineDocumentationCommentTrivia) || t.IsKind(SyntaxKind.XmlComment)))
             {
-                if (!leadingTrivia.Contains(trivia))
+                if (!commentTrivia.Contains(trivia))
                 {
-                    leadingTrivia.Add(trivia);
+                    commentTrivia.Add(trivia);
                 }
             }
 
-            return leadingTrivia.Select(t => t.ToString());
+            return commentTrivia.Select(t => t.ToString());
         }
     }
 
